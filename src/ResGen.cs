@@ -29,12 +29,12 @@ namespace BelbeDex {
                             // output path.
                             string[] fragments=args[i].Split(new char[] {','},2);
                             if (fragments.Length == 2) {
-                                converter.Add(fragments[0], fragments[1]);
+                                converter.Set(fragments[0], fragments[1]);
                             }
                             else {
-                                // With no output given, the output name swaps ".txt" for
-                                // ".resources"; a name without ".txt" maps to itself.
-                                converter.Add(fragments[0], fragments[0].Replace(".txt", ".resources"));
+                                // With no output given, the output name is the input's path with
+                                // its extension changed to ".resources".
+                                converter.Set(fragments[0], Path.ChangeExtension(fragments[0], ".resources"));
                             }
                         }
                     }
@@ -48,16 +48,14 @@ namespace BelbeDex {
                         converter.Add(args[0], args[1]);
                     }
                     else {
-                        converter.Add(args[0], args[0].Replace(".txt", ".resources"));
+                        converter.Add(args[0], Path.ChangeExtension(args[0], ".resources"));
                     }
                 }
             }
 
             StreamReader sr = null;
             for (int i=0; i<converter.Count; i++) {
-                // Starts at 1 and goes up once per line read, so the reported count is one more
-                // than the lines in the file.
-                int curLine = 1;
+                int curLine = 0;
                 try {
                     sr = File.OpenText(converter.AllKeys[i]);
                 }
@@ -69,12 +67,12 @@ namespace BelbeDex {
                 // Indexing by position returns the value added for the key at that same position.
                 ResourceWriter w = new ResourceWriter(converter[i]);
                 while ((line = sr.ReadLine()) != null) {
-                    curLine++;
                     // Lines starting with ";" or "#" after trimming, and blank lines, are skipped.
                     if (!line.Trim().StartsWith(";") && !line.Trim().StartsWith("#") && line.Trim() != "") {
                         // Only the first "=" divides name from value, so a value may itself
                         // contain "=".
                         string[] sub = line.Split(new char[] {'='}, 2);
+                        curLine++;
                         if (sub.Length == 2) {
                             w.AddResource(sub[0], sub[1].Replace(@"\n", "\n").Replace(@"\t", "\t")); // can handle newlines and tabs only at present.
                         }
