@@ -55,7 +55,7 @@ namespace BelbeDex {
 
             StreamReader sr = null;
             for (int i=0; i<converter.Count; i++) {
-                int curLine = 0;
+                int numResources = 0;
                 try {
                     sr = File.OpenText(converter.AllKeys[i]);
                 }
@@ -72,7 +72,7 @@ namespace BelbeDex {
                         // Only the first "=" divides name from value, so a value may itself
                         // contain "=".
                         string[] sub = line.Split(new char[] {'='}, 2);
-                        curLine++;
+                        numResources++;
                         if (sub.Length == 2) {
                             w.AddResource(sub[0], sub[1].Replace(@"\n", "\n").Replace(@"\t", "\t")); // can handle newlines and tabs only at present.
                         }
@@ -83,7 +83,7 @@ namespace BelbeDex {
                         }
                     }
                 }
-                Console.WriteLine ("Read in {0} resources from '{1}'", curLine, converter.AllKeys[i]);
+                Console.WriteLine ("Read in {0} resources from '{1}'", numResources, converter.AllKeys[i]);
                 Console.WriteLine("Writing resource file...  Done.");
                 w.Close();
                 sr.Close();
