@@ -64,6 +64,13 @@ namespace BelbeDex {
                     numErrors++;
                     continue;
                 }
+                // Writing over the input while it is read would lose it, so that pair is an error.
+                if (Path.GetFullPath(converter[i]) == Path.GetFullPath(converter.AllKeys[i])) {
+                    Console.WriteLine(String.Format("error: Output file '{0}' is the input file", converter[i]));
+                    numErrors++;
+                    sr.Close();
+                    continue;
+                }
                 // Indexing by position returns the value added for the key at that same position.
                 ResourceWriter w = new ResourceWriter(converter[i]);
                 while ((line = sr.ReadLine()) != null) {
@@ -72,14 +79,21 @@ namespace BelbeDex {
                         // Only the first "=" divides name from value, so a value may itself
                         // contain "=".
                         string[] sub = line.Split(new char[] {'='}, 2);
-                        numResources++;
-                        if (sub.Length == 2) {
-                            w.AddResource(sub[0], sub[1].Replace(@"\n", "\n").Replace(@"\t", "\t")); // can handle newlines and tabs only at present.
+                        try {
+                            if (sub.Length == 2) {
+                                w.AddResource(sub[0], sub[1].Replace(@"\n", "\n").Replace(@"\t", "\t")); // can handle newlines and tabs only at present.
+                            }
+                            else {
+                                // A line with no "=" becomes a resource whose whole line is the name
+                                // and whose value is empty.
+                                w.AddResource(sub[0], ""); // empty string
+                            }
+                            numResources++;
                         }
-                        else {
-                            // A line with no "=" becomes a resource whose whole line is the name
-                            // and whose value is empty.
-                            w.AddResource(sub[0], ""); // empty string
+                        catch (ArgumentException) {
+                            // A name already added (in any case) keeps its first value.
+                            Console.WriteLine(String.Format("error: Duplicate resource name '{0}' in '{1}'", sub[0], converter.AllKeys[i]));
+                            numErrors++;
                         }
                     }
                 }

@@ -66,9 +66,11 @@ namespace BelbeDex.Tests {
         [Fact]
         public void MissingInputIsReportedAndOthersConverted() {
             File.WriteAllText("a.txt", "a=1\n");
-            string output = Run("/compile", "gone.txt", "a.txt");
+            File.WriteAllText("d.txt", "d=1\nD=2\n");
+            string output = Run("/compile", "gone.txt", "d.txt", "a.txt");
             Assert.Contains("error: Couldn't find input file 'gone.txt'", output);
-            Assert.Contains("1 error(s)", output);
+            Assert.Contains("2 error(s)", output);
+            Assert.Equal("1", Read("d.resources")["d"]);
             Assert.Equal("1", Read("a.resources")["a"]);
         }
 
@@ -77,7 +79,10 @@ namespace BelbeDex.Tests {
             File.WriteAllText("strings.ini", "s=1\n");
             Directory.CreateDirectory("res.txt");
             File.WriteAllText("res.txt/a.txt", "a=1\n");
+            File.WriteAllText("x.resources", "x=1\n");
             Run("strings.ini");
+            Run("x.resources");
+            Assert.Equal("x=1\n", File.ReadAllText("x.resources"));
             Run("/compile", "res.txt/a.txt", "res.txt/a.txt");
             Assert.Equal("s=1\n", File.ReadAllText("strings.ini"));
             Assert.Equal("1", Read("strings.resources")["s"]);
